@@ -1,0 +1,8 @@
+using System;
+
+namespace RawInputLibrary
+{
+    public class KeyboardArgs : EventArgs
+    {
+    }
+}
