@@ -153,7 +153,51 @@ namespace VirtualControllerUI.Forms.ControlsManager
             {
                 return;
             }
-            Math.Min(dev1.Capabilities.ButtonCount, device.Capabilities.ButtonCount);
+            // Button n of the input drives button n of the output, for each button both have.
+            int ButtonCount = Math.Min(dev1.Capabilities.ButtonCount, device.Capabilities.ButtonCount);
+            for (int i = 1; i <= ButtonCount; i++)
+            {
+                AddButtonBind(dev1, device, i, ControlModifierType.Positive);
+                AddButtonBind(dev1, device, i, ControlModifierType.ReleasePositive);
+            }
+            this.Ctrls.CorrectIds();
+        }
+
+        /// <summary>
+        /// Adds the bind from input button Number to output button Number with Modifier on both
+        /// sides, as QuickBindingForm builds it for a button row, unless Ctrls already holds it.
+        /// </summary>
+        private void AddButtonBind(VirtualController.Device Input, VirtualController.Device Output, int Number, ControlModifierType Modifier)
+        {
+            VirtualController.Bind bind = new VirtualController.Bind();
+            bind.InputData.Device.CopyFrom(Input);
+            bind.InputData.Control = ControlType.Button;
+            bind.InputData.Number = Number;
+            bind.InputData.Modifier = Modifier;
+            bind.InputData.Value1 = double.NegativeInfinity;
+            bind.InputData.Value2 = double.NegativeInfinity;
+            bind.OutputData.Device.CopyFrom(Output);
+            bind.OutputData.Control = ControlType.Button;
+            bind.OutputData.Number = Number;
+            bind.OutputData.Modifier = Modifier;
+            if (!this.Ctrls.Contains(bind))
+            {
+                this.Ctrls.AddBind(bind);
+            }
+        }
+
+        private void button_Make_Click(object sender, EventArgs e)
+        {
+            this.Make();
+        }
+
+        /// <summary>
+        /// The lists are filled when the form is shown, as in DeviceReplacementForm.
+        /// </summary>
+        private void DevicePairing_Shown(object sender, EventArgs e)
+        {
+            this.ShowInputDevices();
+            this.ShowOutputDevices();
         }
 
         protected override void Dispose(bool disposing)
@@ -206,6 +250,7 @@ namespace VirtualControllerUI.Forms.ControlsManager
             this.button_Make.TabIndex = 8;
             this.button_Make.Text = "Make";
             this.button_Make.UseVisualStyleBackColor = true;
+            this.button_Make.Click += new EventHandler(this.button_Make_Click);
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(0x1c1, 0x7f);
@@ -218,6 +263,7 @@ namespace VirtualControllerUI.Forms.ControlsManager
             base.ShowIcon = false;
             base.ShowInTaskbar = false;
             this.Text = "Device Pairing";
+            base.Shown += new EventHandler(this.DevicePairing_Shown);
             base.ResumeLayout(false);
         }
     }

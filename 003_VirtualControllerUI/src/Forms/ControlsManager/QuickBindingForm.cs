@@ -1121,6 +1121,10 @@ namespace VirtualControllerUI.Forms.ControlsManager
             // Read before Rows.Clear, and restored below only if that row still exists after the
             // refill.
             int FirstDisplayedScrollingRowIndex = idgv_IOTable.FirstDisplayedScrollingRowIndex;
+            int SelectedRowsCount = DataGridView.SelectedRows.Count;
+            int SelectedRowIndex = 0;
+            if (SelectedRowsCount > 0)
+                SelectedRowIndex = DataGridView.SelectedRows[0].Index;
             DataGridView.Rows.Clear();
 
             // Hidden while the rows are added, and shown again once all are in place.
@@ -1224,12 +1228,8 @@ namespace VirtualControllerUI.Forms.ControlsManager
             }
             DataGridView.Visible = true;
 
-            // The selection is read after the refill. So this keeps the first row the grid now
-            // reports as selected and clears every other row.
-            int SelectedRowsCount = DataGridView.SelectedRows.Count;
-            int SelectedRowIndex = 0;
-            if (SelectedRowsCount > 0)
-                SelectedRowIndex = DataGridView.SelectedRows[0].Index;
+            // The selection was read before the clear, as the scroll position was. So this selects
+            // again the first row that was selected, if it still exists, and clears every other row.
             int DataGridViewRowCount = DataGridView.RowCount;
             for (int i = 0; i < DataGridViewRowCount; i++)
             {
@@ -1314,6 +1314,7 @@ namespace VirtualControllerUI.Forms.ControlsManager
         {
             // Init runs on Shown, so Binds, InputDevices and OutputDevices set by the caller after
             // construction are still used.
+            ResizeForm();
             Init();
         }
     }

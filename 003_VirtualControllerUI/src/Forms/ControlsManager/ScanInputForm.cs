@@ -101,17 +101,17 @@ namespace VirtualControllerUI.Forms.ControlsManager
                             VirtualController.PovFunctions.GetDirectionState((int)IOEArgs.Value1, ref buf_Direction);
                             
                             // These assignments run in order and the last true one wins. With Left
-                            // and Up both pressed, the modifier becomes LeftUp, then Left, then
-                            // Up, so Up is what gets returned.
-                            if (buf_Direction[VirtualController.DirectionType.Left] && buf_Direction[VirtualController.DirectionType.Up]) IOEArgs.Modifier = VirtualController.ControlModifierType.LeftUp; // Верх-Лево
-                            if (buf_Direction[VirtualController.DirectionType.Left] && buf_Direction[VirtualController.DirectionType.Down]) IOEArgs.Modifier = VirtualController.ControlModifierType.LeftDown; // Низ-Лево
-                            if (buf_Direction[VirtualController.DirectionType.Right] && buf_Direction[VirtualController.DirectionType.Up]) IOEArgs.Modifier = VirtualController.ControlModifierType.RightUp; // Верх-Право
-                            if (buf_Direction[VirtualController.DirectionType.Right] && buf_Direction[VirtualController.DirectionType.Down]) IOEArgs.Modifier = VirtualController.ControlModifierType.RightDown; // Низ-Право
-
+                            // and Up both pressed, the modifier becomes Left, then Up, then
+                            // LeftUp, so the diagonal is what gets returned.
                             if (buf_Direction[VirtualController.DirectionType.Left]) IOEArgs.Modifier = VirtualController.ControlModifierType.Left; // Лево
                             if (buf_Direction[VirtualController.DirectionType.Right]) IOEArgs.Modifier = VirtualController.ControlModifierType.Right; // Право
                             if (buf_Direction[VirtualController.DirectionType.Up]) IOEArgs.Modifier = VirtualController.ControlModifierType.Up; // Верх
                             if (buf_Direction[VirtualController.DirectionType.Down]) IOEArgs.Modifier = VirtualController.ControlModifierType.Down; // Низ
+
+                            if (buf_Direction[VirtualController.DirectionType.Left] && buf_Direction[VirtualController.DirectionType.Up]) IOEArgs.Modifier = VirtualController.ControlModifierType.LeftUp; // Верх-Лево
+                            if (buf_Direction[VirtualController.DirectionType.Left] && buf_Direction[VirtualController.DirectionType.Down]) IOEArgs.Modifier = VirtualController.ControlModifierType.LeftDown; // Низ-Лево
+                            if (buf_Direction[VirtualController.DirectionType.Right] && buf_Direction[VirtualController.DirectionType.Up]) IOEArgs.Modifier = VirtualController.ControlModifierType.RightUp; // Верх-Право
+                            if (buf_Direction[VirtualController.DirectionType.Right] && buf_Direction[VirtualController.DirectionType.Down]) IOEArgs.Modifier = VirtualController.ControlModifierType.RightDown; // Низ-Право
                             
                             End = true; // Завершаем сканирование
                             break;
