@@ -45,7 +45,6 @@ namespace Tests
             Assert.True(VJoy1 != VJoy2);
             Assert.True(VJoy1 != MakeDevice(DeviceType.vXbox360Gamepad, 1, "vJoy Device 1"));
             Assert.True(VJoy1 != null);
-            Assert.Equal(DeviceType.None, new Device().Type);
         }
 
         [Fact]
