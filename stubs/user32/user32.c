@@ -1,7 +1,7 @@
 /*
- * Stand-in for the raw input calls of Windows' user32.dll, which is not on this machine. It is
- * built by 002_RawInputLibrary's build with gcc and mapped to "User32.dll" and "user32.dll" by
- * RawInputLibrary.dll.config.
+ * Stand-in for the raw input and cursor calls of Windows' user32.dll, which is not on this machine.
+ * It is built by 002_RawInputLibrary's build with gcc and mapped to "User32.dll", "user32.dll" and
+ * "User32.Dll" by RawInputLibrary.dll.config. The cursor is only a remembered position.
  *
  * Its devices and its packets come from a plain text file that the person running it writes, named
  * by the environment variable USER32_STANDIN_FILE. One line a device or a packet; a line that
@@ -68,13 +68,14 @@ typedef struct
 /* The System.Windows.Forms.Message that the caller passes, in Mono's field order. */
 typedef struct { int32_t msg; void *hwnd; intptr_t lParam; intptr_t wParam; intptr_t result; } MESSAGE;
 
-typedef struct { uint32_t type; uintptr_t handle; uint32_t buttons; char name[512]; } DEVICE;
+typedef struct { uint32_t type; uintptr_t handle; int buttons; char name[512]; } DEVICE;
 
 static DEVICE *devices;
 static size_t device_count;
 static RAWINPUT *packets;
 static size_t packet_count;
 
+static int32_t cursor_x, cursor_y;
 static int mouse_registered;
 static void *mouse_target;
 static size_t next_message;
@@ -135,7 +136,7 @@ static void load(void)
             if (strcmp(kind, "mouse") == 0)
             {
                 device.type = RIM_TYPEMOUSE;
-                if (sscanf(rest, "%lli %u %n", &handle, &device.buttons, &name_at) < 2)
+                if (sscanf(rest, "%lli %i %n", &handle, &device.buttons, &name_at) < 2)
                     continue;
             }
             else if (strcmp(kind, "keyboard") == 0 || strcmp(kind, "hid") == 0)
@@ -349,4 +350,21 @@ int ReplyMessage(intptr_t result)
 {
     (void)result;
     return 0;
+}
+
+int64_t SetCursorPos(int32_t x, int32_t y)
+{
+    cursor_x = x;
+    cursor_y = y;
+    return 1;
+}
+
+/* Gives the position the last SetCursorPos put the cursor at; (0, 0) before any. */
+int GetCursorPos(int32_t *point)
+{
+    if (point == NULL)
+        return 0;
+    point[0] = cursor_x;
+    point[1] = cursor_y;
+    return 1;
 }
