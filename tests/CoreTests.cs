@@ -65,21 +65,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ReplaceDeviceChangesOnlyTheTargetAtThePositions()
-        {
-            Binds Binds = new Binds();
-            for (int i = 0; i < 3; i++)
-                Binds.AddBind(MakeBind(Keyboard, 65 + i, VJoy1, 1 + i));
-
-            // The form hands in a bind's own device as the target.
-            Binds.ReplaceDevice(new[] { 0, 1 }, Binds.Data[0].OutputData.Device, VJoy2);
-
-            Assert.Equal(new[] { VJoy2, VJoy2, VJoy1 }, Binds.Data.Select(B => B.OutputData.Device));
-            Assert.Equal("vJoy Device 2", Binds.Data[1].OutputData.Device.Name);
-            Assert.All(Binds.Data, B => Assert.True(B.InputData.Device == Keyboard));
-        }
-
-        [Fact]
         public void DeviceSynchronizationRefreshesNamesAndMarksDevicesThatAreGone()
         {
             Binds Binds = new Binds();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -176,6 +177,36 @@ namespace Tests
         }
 
         [Fact]
+        public void QuickBindingAssignsAJoystickHatFromTheStandInFile()
+        {
+            string StateFile = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("JOYSTICK_STANDIN_FILE", StateFile);
+            try
+            {
+                Drive(() => Program.Main(new[] { "quick" }),
+                    () => Find<QuickBindingForm>() != null && Table().RowCount == 24,
+                    () => ClickCell(2, 0),
+                    () => Scanning(),
+                    () =>
+                    {
+                        File.WriteAllText(StateFile, "pov 1 9000\n");
+                        return true;
+                    },
+                    () => Find<ScanInputForm>() == null && (string)Table().Rows[0].Cells[1].Value == "DirectInput Joystick POV 1 Right",
+                    () =>
+                    {
+                        Find<QuickBindingForm>().Close();
+                        return true;
+                    });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("JOYSTICK_STANDIN_FILE", null);
+                File.Delete(StateFile);
+            }
+        }
+
+        [Fact]
         public void QuickBindingKeepsTheSelectedRowWhenItRedraws()
         {
             Drive(() => Program.Main(new[] { "quick" }),
@@ -329,9 +360,12 @@ namespace Tests
 
             Assert.Equal(new[] { "Keyboard", "Mouse", "DirectInput Joystick" }, Inputs);
             Assert.Equal(new[] { "Xbox 360 Controller 1", "Keyboard", "Mouse" }, Outputs);
-            // The joystick's 12 buttons against the pad's 14: a press and a release bind for each.
+            // The joystick's 12 buttons against the pad's 14: a press and a release bind for each,
+            // on the pad's buttons by XInput bit, from A (0x1000) to d-pad down (0x0002).
             Assert.Equal(24, Once);
             Assert.Equal(24, Twice);
+            Assert.Equal(0x1000, Core.Profile.Controls.Data[0].OutputData.Number);
+            Assert.Equal(0x0002, Core.Profile.Controls.Data[23].OutputData.Number);
             Bind Release = Core.Profile.Controls.Data[23];
             Assert.Equal(12, Release.InputData.Number);
             Assert.Equal(ControlModifierType.ReleasePositive, Release.OutputData.Modifier);

@@ -66,6 +66,7 @@ namespace VirtualController
         private ModuleEventDelegate InputHandler;
         private Binds Controls = new Binds();
         private InputHook Hook;
+        private JoystickStandIn Joystick;
 
         public void SetInputHandler(ModuleEventDelegate Handler)
         {
@@ -86,6 +87,7 @@ namespace VirtualController
                 return;
             Hook = new InputHook(this);
             Application.AddMessageFilter(Hook);
+            Joystick = new JoystickStandIn(this, InputDevices.Find(D => D.Type == DeviceType.JoystickX));
         }
 
         public void Stop()
@@ -94,6 +96,7 @@ namespace VirtualController
                 return;
             Application.RemoveMessageFilter(Hook);
             Hook = null;
+            Joystick.Dispose();
         }
 
         public void ClearIOHandlers()
@@ -131,7 +134,22 @@ namespace VirtualController
                 Away ? ControlModifierType.Positive : ControlModifierType.Negative, Away ? 1 : 0);
         }
 
-        private void Report(InputModule Source, DeviceType Type, ControlType Control, int Number, ControlModifierType Modifier, double Value1)
+        /// <summary>
+        /// A control of the DirectInput joystick: a button as a key is (Value non-zero when
+        /// pressed), an axis with its position from 0 to 1 in Value1 and the top of its range, 1, in
+        /// Value2, and a hat with its position in hundredths of a degree in Value1.
+        /// </summary>
+        public void JoystickInput(ControlType Control, int Number, double Value)
+        {
+            if (Control == ControlType.Button)
+                Report(IODevices.GameController, DeviceType.JoystickX, Control, Number,
+                    Value != 0 ? ControlModifierType.On : ControlModifierType.ReleasePositive, 0);
+            else
+                Report(IODevices.GameController, DeviceType.JoystickX, Control, Number, ControlModifierType.None, Value,
+                    Control == ControlType.Axis ? 1 : 0);
+        }
+
+        private void Report(InputModule Source, DeviceType Type, ControlType Control, int Number, ControlModifierType Modifier, double Value1, double Value2 = 0)
         {
             Device Device = InputDevices.Find(D => D.Type == Type);
             ModuleEventDelegate Handler = InputHandler;
@@ -149,7 +167,8 @@ namespace VirtualController
                         Control = Control,
                         Number = Number,
                         Modifier = Modifier,
-                        Value1 = Value1
+                        Value1 = Value1,
+                        Value2 = Value2
                     });
                     return;
                 }

@@ -153,7 +153,7 @@ namespace VirtualControllerUI.Forms.ControlsManager
             {
                 return;
             }
-            // Button n of the input drives button n of the output, for each button both have.
+            // Button n of the input drives the output's n-th button, for each button both have.
             int ButtonCount = Math.Min(dev1.Capabilities.ButtonCount, device.Capabilities.ButtonCount);
             for (int i = 1; i <= ButtonCount; i++)
             {
@@ -164,8 +164,10 @@ namespace VirtualControllerUI.Forms.ControlsManager
         }
 
         /// <summary>
-        /// Adds the bind from input button Number to output button Number with Modifier on both
-        /// sides, as QuickBindingForm builds it for a button row, unless Ctrls already holds it.
+        /// Adds the bind from input button Number to the output's Number-th button with Modifier on
+        /// both sides, as QuickBindingForm builds it for a button row, unless Ctrls already holds
+        /// it. The Xbox pad's button is numbered by its XInput bit, as Quick Binding numbers its
+        /// rows; other outputs keep Number.
         /// </summary>
         private void AddButtonBind(VirtualController.Device Input, VirtualController.Device Output, int Number, ControlModifierType Modifier)
         {
@@ -178,7 +180,7 @@ namespace VirtualControllerUI.Forms.ControlsManager
             bind.InputData.Value2 = double.NegativeInfinity;
             bind.OutputData.Device.CopyFrom(Output);
             bind.OutputData.Control = ControlType.Button;
-            bind.OutputData.Number = Number;
+            bind.OutputData.Number = Output.Type == DeviceType.vXInput ? VirtualController.IO.Virtual.vXbox360Gamepad.Ixtatra.vXbox360.GetXInputButtonCode(Number) : Number;
             bind.OutputData.Modifier = Modifier;
             if (!this.Ctrls.Contains(bind))
             {
