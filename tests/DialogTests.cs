@@ -162,6 +162,15 @@ namespace Tests
             Assert.Equal(new[] { ControlModifierType.Positive, ControlModifierType.ReleasePositive },
                 Core.Profile.Controls.Data.Select(B => B.OutputData.Modifier).ToArray());
 
+            // A bind for another output, with its own input range, which opening the form must
+            // leave as it is.
+            Bind Other = new Bind();
+            Other.InputData.Device.Type = DeviceType.JoystickX;
+            Other.InputData.Control = ControlType.Axis;
+            Other.InputData.Value1 = 0.25;
+            Other.InputData.Value2 = 0.75;
+            Other.OutputData.Device.Type = DeviceType.Mouse;
+            Core.Profile.Controls.Data.Add(Other);
             Drive(() => Program.Main(new[] { "quick" }),
                 () => Find<QuickBindingForm>() != null && (string)Table().Rows[0].Cells[1].Value == "Keyboard A",
                 () => ClickCell(3, 0),
@@ -173,7 +182,8 @@ namespace Tests
                     return true;
                 });
 
-            Assert.Empty(Core.Profile.Controls.Data);
+            Assert.Equal(new[] { Other }, Core.Profile.Controls.Data);
+            Assert.Equal(new[] { 0.25, 0.75 }, new[] { Other.InputData.Value1, Other.InputData.Value2 });
         }
 
         [Fact]

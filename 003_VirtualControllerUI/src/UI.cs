@@ -27,6 +27,7 @@ namespace VirtualControllerUI
                     SleepTimeMS = MS
                 };
                 WF.ShowDialog();
+                WF.Dispose();
             }
         }
     }

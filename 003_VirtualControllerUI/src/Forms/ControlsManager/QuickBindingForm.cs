@@ -376,7 +376,9 @@ namespace VirtualControllerUI.Forms.ControlsManager
         {
             foreach (Bind CurrentBind in Binds.Data)
             {
-                IOBindData BInputData = CurrentBind.InputData;
+                // A copy, because GetSRBinds overwrites the values of the input it is given.
+                IOBindData BInputData = new IOBindData();
+                BInputData.CopyFrom(CurrentBind.InputData);
                 Bind NewSBind = new Bind();
                 Bind NewRBind = new Bind();
 
@@ -440,6 +442,7 @@ namespace VirtualControllerUI.Forms.ControlsManager
                     return IOEArgsResult;
             }
             catch (Exception) { }
+            finally { ScanForm.Dispose(); }
             return null;
         }
         /// <summary>

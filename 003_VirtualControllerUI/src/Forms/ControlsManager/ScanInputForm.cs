@@ -340,17 +340,16 @@ namespace VirtualControllerUI.Forms.ControlsManager
         {
             try
             {
-                // The handler is shut down here only when no result was found. When End is set,
-                // it_UpdateTimer_Tick has already stopped it and set OK.
+                // The handler is shut down here in any case, since End may be set after the last
+                // tick. Cancel is set only when no result was found; when End is set,
+                // it_UpdateTimer_Tick sets OK.
+                it_UpdateTimer.Stop();
+
+                IOHandler.Stop();
+                IOHandler.ClearIOHandlers();
+
                 if (!End)
-                {
-                    it_UpdateTimer.Stop();
-
-                    IOHandler.Stop();
-                    IOHandler.ClearIOHandlers();
-
                     DialogResult = DialogResult.Cancel;
-                }
             }
             catch (Exception) { }
         }
