@@ -143,22 +143,22 @@ namespace VirtualControllerUI.Forms.ControlsManager
             }
             // These indexes are only valid while the lists match the last refill of the combo
             // boxes.
-            VirtualController.Device dev1 = this.InputDevices[this.comboBox_InputDevices.SelectedIndex];
-            VirtualController.Device device = this.OutputDevices[this.comboBox_OutputDevices.SelectedIndex];
-            if (!IsJoystickType(dev1.Type))
+            VirtualController.Device inputDevice = this.InputDevices[this.comboBox_InputDevices.SelectedIndex];
+            VirtualController.Device outputDevice = this.OutputDevices[this.comboBox_OutputDevices.SelectedIndex];
+            if (!IsJoystickType(inputDevice.Type))
             {
                 return;
             }
-            if (!IsJoystickType(device.Type))
+            if (!IsJoystickType(outputDevice.Type))
             {
                 return;
             }
             // Button n of the input drives the output's n-th button, for each button both have.
-            int ButtonCount = Math.Min(dev1.Capabilities.ButtonCount, device.Capabilities.ButtonCount);
+            int ButtonCount = Math.Min(inputDevice.Capabilities.ButtonCount, outputDevice.Capabilities.ButtonCount);
             for (int i = 1; i <= ButtonCount; i++)
             {
-                AddButtonBind(dev1, device, i, ControlModifierType.Positive);
-                AddButtonBind(dev1, device, i, ControlModifierType.ReleasePositive);
+                AddButtonBind(inputDevice, outputDevice, i, ControlModifierType.Positive);
+                AddButtonBind(inputDevice, outputDevice, i, ControlModifierType.ReleasePositive);
             }
             this.Ctrls.CorrectIds();
         }

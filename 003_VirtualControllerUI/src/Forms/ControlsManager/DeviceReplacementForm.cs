@@ -61,27 +61,27 @@ namespace VirtualControllerUI.Forms.ControlsManager
             this.TargetDevices.Clear();
             for (int i = 0; i < this.Positions.Length; i++)
             {
-                VirtualController.Device item = this.Binds.Data[this.Positions[i]].InputData.Device;
-                VirtualController.Device device2 = this.Binds.Data[this.Positions[i]].OutputData.Device;
-                if (!this.Contains(this.TargetDevices, item))
+                VirtualController.Device inputDevice = this.Binds.Data[this.Positions[i]].InputData.Device;
+                VirtualController.Device outputDevice = this.Binds.Data[this.Positions[i]].OutputData.Device;
+                if (!this.Contains(this.TargetDevices, inputDevice))
                 {
-                    this.TargetDevices.Add(item);
+                    this.TargetDevices.Add(inputDevice);
                 }
-                if (!this.Contains(this.TargetDevices, device2))
+                if (!this.Contains(this.TargetDevices, outputDevice))
                 {
-                    this.TargetDevices.Add(device2);
+                    this.TargetDevices.Add(outputDevice);
                 }
             }
             this.icb_TargetDevices.Items.Clear();
-            foreach (VirtualController.Device device3 in this.TargetDevices)
+            foreach (VirtualController.Device targetDevice in this.TargetDevices)
             {
-                if (device3.IsExist)
+                if (targetDevice.IsExist)
                 {
-                    this.icb_TargetDevices.Items.Add(device3.Name);
+                    this.icb_TargetDevices.Items.Add(targetDevice.Name);
                 }
                 else
                 {
-                    this.icb_TargetDevices.Items.Add("[?] " + device3.Name);
+                    this.icb_TargetDevices.Items.Add("[?] " + targetDevice.Name);
                 }
             }
             if (this.icb_TargetDevices.Items.Count > 0)
@@ -108,36 +108,36 @@ namespace VirtualControllerUI.Forms.ControlsManager
         private void ShowReplacementDevices(VirtualController.Device TargetDevice)
         {
             this.Devices.Clear();
-            foreach (VirtualController.Device item in this.InputDevices)
+            foreach (VirtualController.Device inputDevice in this.InputDevices)
             {
-                if (!this.Contains(this.Devices, item))
+                if (!this.Contains(this.Devices, inputDevice))
                 {
-                    this.Devices.Add(item);
+                    this.Devices.Add(inputDevice);
                 }
             }
-            foreach (VirtualController.Device device in this.OutputDevices)
+            foreach (VirtualController.Device outputDevice in this.OutputDevices)
             {
-                if (!this.Contains(this.Devices, device))
+                if (!this.Contains(this.Devices, outputDevice))
                 {
-                    this.Devices.Add(device);
+                    this.Devices.Add(outputDevice);
                 }
             }
             this.ReplacementDevices.Clear();
-            foreach (VirtualController.Device device2 in this.Devices)
+            foreach (VirtualController.Device candidate in this.Devices)
             {
-                if ((TargetDevice != device2) && ((TargetDevice.Type == device2.Type) && (device2.IsExist && !this.Contains(this.ReplacementDevices, device2))))
+                if ((TargetDevice != candidate) && ((TargetDevice.Type == candidate.Type) && (candidate.IsExist && !this.Contains(this.ReplacementDevices, candidate))))
                 {
                     // The list holds a new Device filled by CopyFrom, not the listed object
                     // itself, and this copy is what Replace hands to Binds.ReplaceDevice.
-                    VirtualController.Device item = new VirtualController.Device();
-                    item.CopyFrom(device2);
-                    this.ReplacementDevices.Add(item);
+                    VirtualController.Device replacement = new VirtualController.Device();
+                    replacement.CopyFrom(candidate);
+                    this.ReplacementDevices.Add(replacement);
                 }
             }
             this.icb_ReplacementDevices.Items.Clear();
-            foreach (VirtualController.Device device3 in this.ReplacementDevices)
+            foreach (VirtualController.Device replacementDevice in this.ReplacementDevices)
             {
-                this.icb_ReplacementDevices.Items.Add(device3.Name);
+                this.icb_ReplacementDevices.Items.Add(replacementDevice.Name);
             }
             // With no candidate, OK is disabled even though ShowTargetDevices enabled it. This
             // keeps Replace from indexing an empty list.

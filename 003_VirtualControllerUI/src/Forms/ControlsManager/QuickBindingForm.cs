@@ -36,7 +36,7 @@ namespace VirtualControllerUI.Forms.ControlsManager
         /// <summary>
         /// Parallel to itscb_OutputDevices.Items: entry n is the device shown as item n.
         /// </summary>
-        private List<Device> AvaibleOutputDevices = new List<Device>();
+        private List<Device> AvailableOutputDevices = new List<Device>();
         public System.Windows.Forms.FormWindowState LastWindowsState = System.Windows.Forms.FormWindowState.Normal;
         /// <summary>
         /// A zero width or height means no size is stored, and ResizeForm then keeps the designer's
@@ -85,7 +85,7 @@ namespace VirtualControllerUI.Forms.ControlsManager
             // Keeps the selection handler from saving while SelectedIndex is set below.
             ProgramAction = true;
 
-            AvaibleOutputDevices.Clear();
+            AvailableOutputDevices.Clear();
             foreach (Device Device in OutputDevices)
             {
                 // Only these device types are offered, and every other output device is left out
@@ -97,13 +97,13 @@ namespace VirtualControllerUI.Forms.ControlsManager
                     Device.Type == DeviceType.Mouse ||
                     Device.Type == DeviceType.FakeKeyboard)
                 {
-                    AvaibleOutputDevices.Add(Device);
+                    AvailableOutputDevices.Add(Device);
                 }
             }
             itscb_OutputDevices.Items.Clear();
-            foreach (Device AvaibleOutputDevice in AvaibleOutputDevices)
+            foreach (Device AvailableOutputDevice in AvailableOutputDevices)
             {
-                itscb_OutputDevices.Items.Add(AvaibleOutputDevice.Name);
+                itscb_OutputDevices.Items.Add(AvailableOutputDevice.Name);
             }
             if (itscb_OutputDevices.Items.Count > 0)
             {
@@ -1074,9 +1074,9 @@ namespace VirtualControllerUI.Forms.ControlsManager
             }
             // Deleting waits until the scan over Binds.Data has finished, so that collection is
             // not changed while it is enumerated.
-            foreach (Bind BindIndex in PreBinds)
+            foreach (Bind PreBind in PreBinds)
             {
-                Binds.DeleteBind(BindIndex);
+                Binds.DeleteBind(PreBind);
             }
 
             foreach (IORow Row in IORows)
@@ -1273,10 +1273,10 @@ namespace VirtualControllerUI.Forms.ControlsManager
             // still rebuilt.
             if(!ProgramAction)
                 SaveChanges();
-            // AvaibleOutputDevices is in the same order as the combo items, so the combo index
+            // AvailableOutputDevices is in the same order as the combo items, so the combo index
             // picks the device directly.
-            Device SelectedOuputDevice = AvaibleOutputDevices[itscb_OutputDevices.SelectedIndex];
-            MakeIORows(SelectedOuputDevice);
+            Device SelectedOutputDevice = AvailableOutputDevices[itscb_OutputDevices.SelectedIndex];
+            MakeIORows(SelectedOutputDevice);
             UpdateIORows();
             ShowUI();
             // The new rows mirror the stored profile, so there is nothing to save yet.
