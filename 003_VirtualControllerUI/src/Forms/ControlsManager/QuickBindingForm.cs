@@ -533,33 +533,33 @@ namespace VirtualControllerUI.Forms.ControlsManager
                                     SBind.OutputData.Value1 = 0.5;
                                     switch (OutputData.Device.Type)
                                     {
-                                        // Gamepad output numbers 50 and 53 use 1 instead of 0.5,
+                                        // Gamepad axes Z and RZ use 1 instead of 0.5,
                                         // on press and on release alike.
                                         case DeviceType.vXbox360Gamepad:
-                                            if(OutputData.Number == 50 || OutputData.Number == 53)
+                                            if(OutputData.Number == (int)AxisType.Z || OutputData.Number == (int)AxisType.RZ)
                                                 SBind.OutputData.Value1 = 1;
                                             break;
-                                        // Mouse outputs 48 and 49 switch the press input to Hold
+                                        // Mouse axes X and Y switch the press input to Hold
                                         // with a step of 0.01, and they get no release bind (see
                                         // below).
                                         case DeviceType.Mouse:
                                             switch (OutputData.Number)
                                             {
-                                                case 48:
+                                                case (int)AxisType.X:
                                                     SBind.InputData.Modifier = ControlModifierType.Hold;
                                                     SBind.OutputData.Value1 = 0.01;
                                                     break;
-                                                case 49:
+                                                case (int)AxisType.Y:
                                                     SBind.InputData.Modifier = ControlModifierType.Hold;
                                                     SBind.OutputData.Value1 = 0.01;
                                                     break;
-                                                case 51:
+                                                case (int)AxisType.RX:
                                                     SBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 52:
+                                                case (int)AxisType.RY:
                                                     SBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 56:
+                                                case (int)AxisType.Wheel:
                                                     SBind.OutputData.Value1 = 0.5;
                                                     break;
                                             }
@@ -574,34 +574,34 @@ namespace VirtualControllerUI.Forms.ControlsManager
                                     switch (OutputData.Device.Type)
                                     {
                                         case DeviceType.vXbox360Gamepad:
-                                            if(OutputData.Number == 50 || OutputData.Number == 53)
+                                            if(OutputData.Number == (int)AxisType.Z || OutputData.Number == (int)AxisType.RZ)
                                                 RBind.OutputData.Value1 = 1;
                                             break;
                                         case DeviceType.Mouse:
                                             switch (OutputData.Number)
                                             {
-                                                case 48:
+                                                case (int)AxisType.X:
                                                     // DeviceType.None on the release input means "no
                                                     // release bind": AssignInput stores null for it, and
                                                     // FindSRBinds then matches on the press bind alone.
                                                     RBind.InputData.Device.Type = DeviceType.None;
                                                     break;
-                                                case 49:
+                                                case (int)AxisType.Y:
                                                     RBind.InputData.Device.Type = DeviceType.None;
                                                     break;
-                                                case 51:
+                                                case (int)AxisType.RX:
                                                     RBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 52:
+                                                case (int)AxisType.RY:
                                                     RBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 56:
+                                                case (int)AxisType.Wheel:
                                                     RBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 50:
-                                                case 53:
-                                                case 54:
-                                                case 55:
+                                                case (int)AxisType.Z:
+                                                case (int)AxisType.RZ:
+                                                case (int)AxisType.Sliders1:
+                                                case (int)AxisType.Sliders2:
                                                     break;
                                             }
                                             break;
@@ -876,31 +876,31 @@ namespace VirtualControllerUI.Forms.ControlsManager
                                     SBind.OutputData.Modifier = OModifier;
                                     SBind.OutputData.Value1 = 0.5;
                                     // Same value rules as the button-to-axis case, including Hold
-                                    // and the missing release bind for mouse outputs 48 and 49.
+                                    // and the missing release bind for mouse axes X and Y.
                                     switch (OutputData.Device.Type)
                                     {
                                         case DeviceType.vXbox360Gamepad:
-                                            if(OutputData.Number == 50 || OutputData.Number == 53)
+                                            if(OutputData.Number == (int)AxisType.Z || OutputData.Number == (int)AxisType.RZ)
                                                 SBind.OutputData.Value1 = 1;
                                             break;
                                         case DeviceType.Mouse:
                                             switch (OutputData.Number)
                                             {
-                                                case 48:
+                                                case (int)AxisType.X:
                                                     SBind.InputData.Modifier = ControlModifierType.Hold;
                                                     SBind.OutputData.Value1 = 0.01;
                                                     break;
-                                                case 49:
+                                                case (int)AxisType.Y:
                                                     SBind.InputData.Modifier = ControlModifierType.Hold;
                                                     SBind.OutputData.Value1 = 0.01;
                                                     break;
-                                                case 51:
+                                                case (int)AxisType.RX:
                                                     SBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 52:
+                                                case (int)AxisType.RY:
                                                     SBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 56:
+                                                case (int)AxisType.Wheel:
                                                     SBind.OutputData.Value1 = 0.5;
                                                     break;
                                             }
@@ -915,31 +915,31 @@ namespace VirtualControllerUI.Forms.ControlsManager
                                     switch (OutputData.Device.Type)
                                     {
                                         case DeviceType.vXbox360Gamepad:
-                                            if(OutputData.Number == 50 || OutputData.Number == 53)
+                                            if(OutputData.Number == (int)AxisType.Z || OutputData.Number == (int)AxisType.RZ)
                                                 RBind.OutputData.Value1 = 1;
                                             break;
                                         case DeviceType.Mouse:
                                             switch (OutputData.Number)
                                             {
-                                                case 48:
+                                                case (int)AxisType.X:
                                                     RBind.InputData.Device.Type = DeviceType.None;
                                                     break;
-                                                case 49:
+                                                case (int)AxisType.Y:
                                                     RBind.InputData.Device.Type = DeviceType.None;
                                                     break;
-                                                case 51:
+                                                case (int)AxisType.RX:
                                                     RBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 52:
+                                                case (int)AxisType.RY:
                                                     RBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 56:
+                                                case (int)AxisType.Wheel:
                                                     RBind.OutputData.Value1 = 0.5;
                                                     break;
-                                                case 50:
-                                                case 53:
-                                                case 54:
-                                                case 55:
+                                                case (int)AxisType.Z:
+                                                case (int)AxisType.RZ:
+                                                case (int)AxisType.Sliders1:
+                                                case (int)AxisType.Sliders2:
                                                     break;
                                             }
                                             break;
